@@ -5,6 +5,7 @@ namespace Subassembly
     using System.IO;
     using System.Reflection;
     using System.CodeDom.Compiler;
+    using System.Linq;
 
     /// <summary>
     /// Holds one shared proxy instance and its reflected methods for every instance of this class;
@@ -87,8 +88,8 @@ namespace Subassembly
         {
             try
             {
-                // Any load, lookup or construction failure is swallowed, leaving the fields null;
-                // the public methods then throw when they call Invoke.
+                // Any load, lookup or construction failure is rethrown with the DLL's path, so the
+                // static constructor fails with its cause.
                 System.Reflection.Assembly aw = System.Reflection.Assembly.LoadFrom( dllFile );
                 // This type name must match the class the template produces after the class-name
                 // placeholder is replaced.
@@ -100,8 +101,9 @@ namespace Subassembly
 
                 _subassemblyProxy = Activator.CreateInstance( type );
             }
-            catch(Exception)
+            catch( Exception ex )
             {
+                throw new ApplicationException( "Failed to initialize methods from " + dllFile + "!", ex );
             }
        }
 
@@ -116,7 +118,7 @@ namespace Subassembly
             {
                 CompilerResults results = provider.CompileAssemblyFromSource( param, sourceCodes );
                 if( results.Errors.HasErrors )
-                    throw new ApplicationException( "Failed to compile assembly from source!" + results.Errors.ToString() );
+                    throw new ApplicationException( "Failed to compile assembly from source!" + Environment.NewLine + string.Join( Environment.NewLine, results.Errors.Cast<CompilerError>() ) );
             }
         }
 

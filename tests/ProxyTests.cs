@@ -88,7 +88,17 @@ namespace Tests
             string output;
             Assert.NotEqual( 0, Run( out output ) );
             Assert.Contains( "Failed to compile assembly from source!", output );
+            Assert.Contains( "error CS", output );
             Assert.False( File.Exists( _proxyDll ) );
+        }
+
+        [Fact]
+        public void ProxyWithoutTheExpectedType_FailsWithTheCause()
+        {
+            File.WriteAllText( _template, File.ReadAllText( _template ).Replace( "CivilRuntime", "Other" ) );
+            string output;
+            Assert.NotEqual( 0, Run( out output ) );
+            Assert.Contains( "TypeLoadException", output );
         }
     }
 }
