@@ -31,8 +31,8 @@ namespace Subassembly
             string proxyPath = Path.GetDirectoryName( Assembly.GetExecutingAssembly().Location );
             string proxyDll = Path.Combine( proxyPath, "daa0268dbefa491aa0e2d7aa2fd4b068_Proxy.dll" );
 
-            string proxyTempPath = Path.GetDirectoryName( System.Windows.Forms.Application.ExecutablePath );
-            string proxyTemplate = Path.Combine( proxyTempPath, "ProxyDllTemplate.tpl" );
+            string proxyTemplatePath = Path.GetDirectoryName( System.Windows.Forms.Application.ExecutablePath );
+            string proxyTemplate = Path.Combine( proxyTemplatePath, "ProxyDllTemplate.tpl" );
 
             //if the dll file doesn't exist or the file is older than the template, compile the proxy dll file
             bool needCompileProxyDll = false;
@@ -62,13 +62,13 @@ namespace Subassembly
                 sourceCodes = sourceCodes.Replace( "%XamlFileName_Proxy%", "daa0268dbefa491aa0e2d7aa2fd4b068" );
                 sourceCodes = sourceCodes.Replace( "%Version_Proxy%", "13.0.613.0" );
 
-                string systemDll = "System.Windows.Forms.dll";
+                string systemWindowsFormsDll = "System.Windows.Forms.dll";
                 string systemCSharpDll = "Microsoft.CSharp.dll";
                 string systemAssemblyDll = "System.dll";
 
                 string[] assembliesReferenced = new string[]
                 {
-                    systemDll,
+                    systemWindowsFormsDll,
                     systemCSharpDll,
                     systemAssemblyDll
                 };
@@ -90,10 +90,10 @@ namespace Subassembly
             {
                 // Any load, lookup or construction failure is rethrown with the DLL's path, so the
                 // static constructor fails with its cause.
-                System.Reflection.Assembly aw = System.Reflection.Assembly.LoadFrom( dllFile );
+                System.Reflection.Assembly proxyAssembly = System.Reflection.Assembly.LoadFrom( dllFile );
                 // This type name must match the class the template produces after the class-name
                 // placeholder is replaced.
-                Type type = aw.GetType( "Autodesk.SubassemblyComposer.CivilRuntime.RStO12_Tafel_1_Zeile_1_V2019_1", true );
+                Type type = proxyAssembly.GetType( "Autodesk.SubassemblyComposer.CivilRuntime.RStO12_Tafel_1_Zeile_1_V2019_1", true );
                 _DrawMethod = type.GetMethod( "Draw" );
                 _GetLogicalNamesMethod = type.GetMethod( "GetLogicalNames" );
                 _GetInputParametersMethod = type.GetMethod( "GetInputParameters" );
