@@ -109,7 +109,7 @@ namespace Subassembly
 
         static void CompileCodes(string sourceCodes, string[] assembliesReferenced, string outputDLLPath)
         {
-            // The third argument keeps the compiled assembly in memory as well as writing it to
+            // The third argument asks the compiler for debug information; the assembly is written to
             // outputDLLPath.
             CompilerParameters param = new CompilerParameters( assembliesReferenced, outputDLLPath, true );
             param.GenerateExecutable = false;
